@@ -1,0 +1,150 @@
+// The engine's part at run time: applies a user's input commands to the scene and prints what a user would see.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Host
+{
+    static readonly List<(float at, Action action)> later = new List<(float, Action)>();
+    /// <summary>Simulated time until which the next command waits.</summary>
+    public static float waitUntil;
+
+    public static void Reset() { later.Clear(); waitUntil = 0; }
+
+    /// <summary>Runs one frame, with the actions that fall due before it.</summary>
+    public static void Frame()
+    {
+        foreach (var l in later.Where(l => l.at <= Time.time + 1e-4f).ToList())
+        {
+            later.Remove(l);
+            l.action();
+        }
+        Engine.Frame();
+    }
+
+    /// <summary>Applies one command line; returns what it prints, if anything.</summary>
+    public static string Apply(string line)
+    {
+        string[] w = line.Trim().Split(' ', 2);
+        string rest = w.Length > 1 ? w[1] : "";
+        switch (w[0])
+        {
+            case "click": pointer(find(rest), true, true); break;
+            case "hold":
+                {
+                    int i = rest.LastIndexOf(' ');
+                    var go = find(rest.Substring(0, i));
+                    pointer(go, true, false);
+                    later.Add((Time.time + number(rest.Substring(i + 1)), () => pointer(go, false, true)));
+                    break;
+                }
+            case "type":
+                {
+                    string[] a = rest.Split(' ', 2);
+                    find(a[0]).GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
+                    break;
+                }
+            case "toggle":
+                {
+                    string[] a = rest.Split(' ');
+                    find(a[0]).GetComponent<Toggle>().isOn = a[1] == "on";
+                    break;
+                }
+            case "key":
+                {
+                    var k = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
+                    Input.PressKey(k);
+                    later.Add((Time.time + Engine.frameTime, () => Input.ReleaseKey(k)));
+                    break;
+                }
+            case "touch":
+                {
+                    string[] a = rest.Split(' ');
+                    var phase = a[2] == "down" ? TouchPhase.Began : a[2] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
+                    Input.Pointer(number(a[0]), number(a[1]), phase);
+                    break;
+                }
+            case "tap":
+                {
+                    var go = find(rest);
+                    go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+                    go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+                    break;
+                }
+            case "gui-click": GUI.Click(rest); break;
+            case "gui-type":
+                {
+                    // The label is the field's label as drawn: the text up to the last space is the label
+                    // when the label has spaces, so "gui-type EMAIL a@b" or "gui-type FIRST NAME* Ann".
+                    int i = rest.IndexOf(' ');
+                    string label = rest.Substring(0, i), text = rest.Substring(i + 1);
+                    if (label == "FIRST" || label == "LAST" || label == "JOB" || label == "PHONE" || label == "NPI")
+                    {
+                        int j = text.IndexOf(' ');
+                        label += " " + text.Substring(0, j);
+                        text = text.Substring(j + 1);
+                    }
+                    GUI.Type(label, text);
+                    break;
+                }
+            case "message":
+                {
+                    string[] a = rest.Split(' ', 3);
+                    find(a[0]).SendMessage(a[1], a.Length > 2 ? a[2] : null);
+                    break;
+                }
+            case "wait": waitUntil = Time.time + number(rest); break;
+            case "show": return Show();
+            case "quit": Application.Quit(); break;
+            case "": break;
+            default: return "unknown command: " + w[0];
+        }
+        return null;
+    }
+
+    static float number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    static GameObject find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
+
+    /// <summary>Presses (pointer down) and releases (pointer up, then click) on an object's handlers.</summary>
+    static void pointer(GameObject go, bool down, bool up)
+    {
+        var e = new PointerEventData(EventSystem.current) { pointerPress = go };
+        EventSystem.current?.SetSelectedGameObject(go);
+        if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
+        if (!up) return;
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
+        foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+    }
+
+    /// <summary>The open screen and the texts, buttons, toggles and images under it that are active.</summary>
+    public static string Show()
+    {
+        var sb = new StringBuilder("screen " + Vars.state + "\n");
+        var canvas = GameObject.Find("Canvas");
+        foreach (Transform screen in canvas.transform)
+            if (screen.gameObject.activeSelf && screen.name != "Overlay" && screen.name != "Background") describe(screen, screen.name, sb);
+        return sb.ToString().TrimEnd();
+    }
+
+    static void describe(Transform t, string path, StringBuilder sb)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var text = t.GetComponent<Text>();
+        var input = t.GetComponent<InputField>();
+        var button = t.GetComponent<Button>();
+        var toggle = t.GetComponent<Toggle>();
+        var image = t.GetComponent<Image>();
+        if (text != null && text.text != "") sb.AppendLine("  text " + path + ": " + text.text.Replace("\n", " "));
+        else if (input != null) sb.AppendLine("  field " + path + ": " + input.text);
+        else if (toggle != null) sb.AppendLine("  toggle " + path + ": " + (toggle.isOn ? "on" : "off"));
+        else if (button != null) sb.AppendLine("  button " + path + (button.interactable ? "" : " (disabled)"));
+        else if (image != null && image.sprite != null) sb.AppendLine("  image " + path + ": " + image.sprite.texture.width + "x" + image.sprite.texture.height);
+        foreach (Transform c in t) describe(c, path + "/" + c.name, sb);
+    }
+}
