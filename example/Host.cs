@@ -112,7 +112,7 @@ public static class Host
     static GameObject find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
 
     /// <summary>Presses (pointer down) and releases (pointer up, then click) on an object's handlers.</summary>
-    static void pointer(GameObject go, bool down, bool up)
+    public static void pointer(GameObject go, bool down, bool up)
     {
         var e = new PointerEventData(EventSystem.current) { pointerPress = go };
         EventSystem.current?.SetSelectedGameObject(go);

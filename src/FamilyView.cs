@@ -133,13 +133,13 @@ public class FamilyView : MonoBehaviour
                 }
                 else
                 {
-                    // Platform 0 applies everywhere; 1, 2 and 3 match iPhone, Android and Windows
-                    // player, and the Windows editor checks every type 15 resource.
+                    // Platform 0 applies everywhere; 1, 2 and 3 match Windows player, Android and
+                    // iPhone, and the Windows editor checks every type 15 resource.
                     if (r.getPlatform() == 0)
                     {
                         available = true;
                     }
-                    else if (r.getPlatform() == 1 && Application.platform == RuntimePlatform.IPhonePlayer)
+                    else if (r.getPlatform() == 1 && Application.platform == RuntimePlatform.WindowsPlayer)
                     {
                         available = true;
                     }
@@ -151,7 +151,7 @@ public class FamilyView : MonoBehaviour
                     {
                         available = true;
                     }
-                    else if (r.getPlatform() == 3 && Application.platform == RuntimePlatform.WindowsPlayer)
+                    else if (r.getPlatform() == 3 && Application.platform == RuntimePlatform.IPhonePlayer)
                     {
                         available = true;
                     }

@@ -13,10 +13,10 @@ public class InterestPoint : Occurrence {
     }
 
     public Vector3 getPosition() {
-        // Stored as "x/y/z" with dots turned into commas. float.Parse uses the current culture, so
-        // "1,5" reads as 1.5 only where a comma is the decimal separator.
-        string[] temp = getFieldstring("interestPoint_position").Replace('.',',').Split('/');
-        return new Vector3(float.Parse(temp[0]), float.Parse(temp[1]), float.Parse(temp[2]));
+        // Stored as "x/y/z" with a dot as decimal mark, read the same whatever the culture.
+        string[] temp = getFieldstring("interestPoint_position").Split('/');
+        System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
+        return new Vector3(float.Parse(temp[0], c), float.Parse(temp[1], c), float.Parse(temp[2], c));
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public class LangView : MonoBehaviour
 	GameObject langView_go;
 	GameObject familyView_go;
 
-	void Start()
+	void Awake()
 	{
 		parentLine = transform.Find ("lang_parent_line").gameObject;
 

@@ -44,8 +44,8 @@ public class Occurrence
     {
 
         float tmp = -1;
-        // Parsing uses the current culture, so "3.5" and "3,5" may differ in meaning.
-        bool b = float.TryParse(getFieldstring(field), out tmp);
+        // A dot is the decimal mark whatever the culture, so "3.5" reads as 3.5.
+        bool b = float.TryParse(getFieldstring(field), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tmp);
         if (b) { return tmp; }
         else { return -9999; }
     }

@@ -49,10 +49,9 @@ public class Popup : MonoBehaviour {
     private bool isS3d;
 
     public void Init () {
-        // Commas replace dots before parsing, so this relies on a culture that uses a comma as
-        // decimal separator.
-        size = float.Parse (Texts.@_ ("popupSize").Replace (".", ","));
-        sizeLarge = float.Parse (Texts.@_ ("popupSizeLarge").Replace (".", ","));
+        // The sizes are written with a dot as decimal mark, read the same whatever the culture.
+        size = float.Parse (Texts.@_ ("popupSize"), System.Globalization.CultureInfo.InvariantCulture);
+        sizeLarge = float.Parse (Texts.@_ ("popupSizeLarge"), System.Globalization.CultureInfo.InvariantCulture);
         nb++;
         id = nb;
 

@@ -150,8 +150,7 @@ public class Product : Occurrence {
     }
 
     public string getRotation() {
-        // Dots become commas, so "0.5" comes back as "0,5".
-        return getFieldstring("product_rotation").Replace(".",",");
+        return getFieldstring("product_rotation");
     }
     
 

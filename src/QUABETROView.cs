@@ -648,10 +648,11 @@ public class QUABETROView : MonoBehaviour {
             model.transform.SetParent(container.transform, false);
             model.transform.localScale = Vector3.one * p.getScale();
 
-            // Rotation is stored as "x/y/z" in degrees. It must have three parts that float.Parse
-            // can read, or loading stops here.
+            // Rotation is stored as "x/y/z" in degrees, with a dot as decimal mark whatever the
+            // culture. It must have three parts that parse, or loading stops here.
             string[] rot_array = p.getRotation().Split('/');
-            model.transform.localEulerAngles = new Vector3(float.Parse(rot_array[0]), float.Parse(rot_array[1]), float.Parse(rot_array[2]));
+            System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
+            model.transform.localEulerAngles = new Vector3(float.Parse(rot_array[0], c), float.Parse(rot_array[1], c), float.Parse(rot_array[2], c));
 
             deactivateDummies();
 
@@ -793,15 +794,15 @@ public class QUABETROView : MonoBehaviour {
         foreach (Resource r in Vars.toSend)
         {
             // Links point at the remote base URL with the same id/filename layout used for local
-            // files. Type 2 is given video/mp4 and type 3 application/pdf, and any other type
-            // leaves the type attribute empty.
+            // files. Type 2 (PDF) is given application/pdf and type 3 (video) video/mp4, and any
+            // other type leaves the type attribute empty.
             string filenameAPart = WWWCall.baseUrl + WWWCall.dataFolder + "" +  r.getId() + "/" + r.getFilename();
             string mime_type = "";
 
             switch(r.getResourceTypeId())
             {
-                case 2: mime_type = "video/mp4"; break;
-                case 3: mime_type = "application/pdf"; break;
+                case 2: mime_type = "application/pdf"; break;
+                case 3: mime_type = "video/mp4"; break;
             }
 
             emailBody += "- <a href='" + filenameAPart + "' title='" + r.getTempDescription() + " 'target='_blank' type='" + mime_type + "'>" + r.getTempDescription() + "</a>";
@@ -809,6 +810,9 @@ public class QUABETROView : MonoBehaviour {
         }
 
         emailBody += Vars.returnHtml(Texts._("mail_body_form_send_file_after"));
+
+        // The device's mail program gets the mail; it answers with mailComposerFinished.
+        Application.OpenURL("mailto:" + destination + "?subject=" + System.Uri.EscapeDataString(subject) + "&body=" + System.Uri.EscapeDataString(emailBody));
     }
 
     public void mailComposerFinished(string result)
@@ -972,11 +976,6 @@ public class QUABETROView : MonoBehaviour {
             go.transform.Find("img_send").gameObject.SetActive(Main.Instance.onHoldSend ? Vars.toSend.Contains(rClos) : false);
             if (go.GetComponent<OnHoldSend>() != null)
                 go.GetComponent<OnHoldSend>().setResource(rClos);
-
-            if (p.pdfsThumbnail[counter] != null)
-            {
-                go.GetComponent<Image>().sprite = p.pdfsThumbnail[counter].getSprite();
-            }
 
             b = go.GetComponent<Button>();
             b.onClick.AddListener(() => { Main.Instance.goToPage(r.getGoTo()); });

@@ -96,6 +96,10 @@ public class Synchronization : MonoBehaviour {
         loadDowloadedTable();
         Vars.setTables();
         yield return StartCoroutine(loadTextures());
+        // With home off no family is chosen: the first product's family gives the colours.
+        if(!Main.Instance.home && Vars.products.Count > 0) {
+            Vars.currentFamily = Vars.families.Find(f => f.getId() == Vars.products[0].getFamilyId());
+        }
         Main.Instance.goToPage(Main.Instance.home ? "Family" : "QUABETRO");
     }
 
@@ -202,7 +206,7 @@ public class Synchronization : MonoBehaviour {
             QUABETROView.Instance.openLoading();
             QUABETROView.Instance.loadProductCo(p);
         } else {
-            GameObject.Find("FamilyView").GetComponent<FamilyView>().createFamilies();
+            GameObject.Find("Family").GetComponent<FamilyView>().createFamilies();
         }
         
     }

@@ -102,6 +102,14 @@ public sealed class World : IDisposable
         return this;
     }
 
+    /// <summary>Starts with security off, so Intro runs the start-up sync straight away, to the family list.</summary>
+    public World AtFamily(Action<Main> inspector = null)
+    {
+        Start(inspector: m => { m.security = false; inspector?.Invoke(m); });
+        Until(() => Vars.state == "Family" && GameObject.Find("Family/img_parent_line1/famiily_1") != null);
+        return this;
+    }
+
     public static GameObject Find(string path) => GameObject.Find(path);
     public static T Get<T>(string path) => GameObject.Find(path).GetComponent<T>();
 
