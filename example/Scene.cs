@@ -9,11 +9,18 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using UnityEngine.Video;
 
-/// <summary>A persistent listener on an object without a Button: a click, a drag start or end.</summary>
+/// <summary>A persistent listener: a click, a drag start or end; on a prefab, a click sends method to
+/// target, which an instance points at its own copy.</summary>
 public class Listener : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEndDragHandler
 {
     public Action click, beginDrag, endDrag;
-    public void OnPointerClick(PointerEventData e) => click?.Invoke();
+    public Component target;
+    public string method;
+    public void OnPointerClick(PointerEventData e)
+    {
+        click?.Invoke();
+        if (target != null) target.SendMessage(method);
+    }
     public void OnBeginDrag(PointerEventData e) => beginDrag?.Invoke();
     public void OnEndDrag(PointerEventData e) => endDrag?.Invoke();
 }
@@ -169,7 +176,10 @@ public static class Scene
     {
         prefab("prefabs/download_image", typeof(DownloadImage));
         var popup = prefab("prefabs/img_popup", typeof(Image), typeof(Popup));
-        popup.GetComponent<Popup>().btn_close = child(popup, "btn_close", typeof(Button), typeof(Image));
+        var close = child(popup, "btn_close", typeof(Button), typeof(Image), typeof(Listener));
+        popup.GetComponent<Popup>().btn_close = close;
+        close.GetComponent<Listener>().target = popup.GetComponent<Popup>();
+        close.GetComponent<Listener>().method = "close";
         prefab("prefabs/InterestPoint", typeof(Feature), typeof(MeshRenderer), typeof(BoxCollider));
         foreach (string p in new[] { "prefabs/btn_video", "prefabs/btn_pdf" })
         {

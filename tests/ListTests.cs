@@ -94,6 +94,7 @@ public class ListTests
 
         Assert.Equal(Function.HexToColor("1E90FFFF"), World.Get<Image>("Home/btn_family").color);
         Assert.Equal("Chargeuses", title("Home/btn_family/txt_title"));
+        w.Until(() => World.Get<Image>("Home/img_border/img_mask/img_banner").sprite != null);
         Assert.Equal(64, World.Get<Image>("Home/img_border/img_mask/img_banner").sprite.texture.width);
         var products = World.Find("Home/img_parent_line1").transform.Cast<Transform>().Select(t => t.name).ToArray();
         Assert.Equal(new[] { "product_1" }, products);

@@ -110,6 +110,22 @@ public sealed class World : IDisposable
         return this;
     }
 
+    /// <summary>Downloads every file with the sync button, then opens that product from its family's
+    /// list; build, when given, adds parts and clips to the placeholder model.</summary>
+    public World Viewer(int product = 1, Action<GameObject> build = null)
+    {
+        AtFamily();
+        Do("click DlAllRessources/btn_family");
+        Until(() => Find("DlAllRessources") == null && Find("famiily_1") != null);
+        AssetBundle.onLoadAsset = build;
+        Do("click famiily_" + Product.GetProduct(product).getFamilyId() + "/btn_family", "click product_" + product);
+        Until(() => Vars.selectedProduct?.getId() == product && Loaded());
+        return this;
+    }
+
+    /// <summary>A model is shown with its media list.</summary>
+    public static bool Loaded() => QUABETROView.Instance.getModel() != null && Find("media_parent").transform.childCount > 0;
+
     public static GameObject Find(string path) => GameObject.Find(path);
     public static T Get<T>(string path) => GameObject.Find(path).GetComponent<T>();
 

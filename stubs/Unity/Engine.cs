@@ -47,6 +47,8 @@ namespace UnityEngine
             Application.openedUrls.Clear();
             PlayerPrefs.reload();
             Handheld.played.Clear();
+            AndroidJavaObject.calls.Clear();
+            AssetBundle.onLoadAsset = null;
             EventSystems.EventSystem.current = null;
         }
 
