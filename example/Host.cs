@@ -126,6 +126,7 @@ public static class Host
     public static string Show()
     {
         var sb = new StringBuilder("screen " + Vars.state + "\n");
+        foreach (string label in GUI.labels) sb.AppendLine("  gui " + label);
         var canvas = GameObject.Find("Canvas");
         foreach (Transform screen in canvas.transform)
             if (screen.gameObject.activeSelf && screen.name != "Overlay" && screen.name != "Background") describe(screen, screen.name, sb);

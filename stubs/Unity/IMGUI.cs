@@ -46,14 +46,22 @@ namespace UnityEngine
         static readonly HashSet<string> clicks = new HashSet<string>();
         static readonly Dictionary<string, string> typed = new Dictionary<string, string>();
         static string lastLabel = "", nextName = "", focused = "";
+        static List<string> drawing = new List<string>();
+        /// <summary>Host side: the non-empty labels the last frame drew.</summary>
+        public static List<string> labels = new List<string>();
 
         // host side
         /// <summary>Presses the button with that text during the next frame.</summary>
         public static void Click(string text) => clicks.Add(text);
         /// <summary>Types into the field drawn after the label with that text.</summary>
         public static void Type(string label, string text) => typed[label] = text;
-        internal static void reset() { clicks.Clear(); typed.Clear(); lastLabel = nextName = focused = ""; enabled = true; }
-        internal static void endFrame() { clicks.Clear(); lastLabel = ""; enabled = true; }
+        internal static void reset() { clicks.Clear(); typed.Clear(); labels.Clear(); drawing.Clear(); lastLabel = nextName = focused = ""; enabled = true; }
+        internal static void endFrame()
+        {
+            clicks.Clear(); lastLabel = ""; enabled = true;
+            labels = drawing;
+            drawing = new List<string>();
+        }
 
         public static bool Button(Rect r, string text) => Button(r, text, null);
         public static bool Button(Rect r, string text, GUIStyle style)
@@ -63,8 +71,12 @@ namespace UnityEngine
             clicks.Remove(text);
             return true;
         }
-        public static void Label(Rect r, string text) => lastLabel = text;
-        public static void Label(Rect r, string text, GUIStyle style) => lastLabel = text;
+        public static void Label(Rect r, string text) => Label(r, text, null);
+        public static void Label(Rect r, string text, GUIStyle style)
+        {
+            lastLabel = text;
+            if (!string.IsNullOrEmpty(text)) drawing.Add(text);
+        }
         public static void Box(Rect r, string text) { }
         public static void DrawTexture(Rect r, Texture t) { }
         public static void DrawTexture(Rect r, Texture t, ScaleMode m) { }
