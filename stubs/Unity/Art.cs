@@ -251,7 +251,7 @@ namespace UnityEngine
         public float length;
         public float time;
         public float speed = 1;
-        internal bool enabled;
+        public bool enabled;
         public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
         public AnimationClip clip;
     }
