@@ -87,12 +87,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool quiet;
         public static List<string> errors = new List<string>();
-        public static void Log(object o) { if (!quiet) Console.WriteLine(o); }
-        public static void LogWarning(object o) { if (!quiet) Console.WriteLine("Warning: " + o); }
-        public static void LogError(object o) { errors.Add(o + ""); Console.WriteLine("Error: " + o); }
-        public static void LogException(Exception e) { errors.Add(e.ToString()); Console.WriteLine("Exception: " + e); }
+        /// <summary>Host side: Log and LogWarning print nothing while quiet.</summary>
+        public static bool quiet;
+        static string line(object o) => (o + "").Replace("\r", "").Replace("\n", " ");
+        public static void Log(object o) { if (!quiet) Console.WriteLine(line(o)); }
+        public static void LogWarning(object o) { if (!quiet) Console.WriteLine("Warning: " + line(o)); }
+        public static void LogError(object o) { errors.Add(o + ""); Console.WriteLine("Error: " + line(o)); }
+        public static void LogException(Exception e) { errors.Add(e.ToString()); Console.WriteLine("Exception: " + line(e.GetType().Name + ": " + e.Message)); }
     }
 
     public static class Resources

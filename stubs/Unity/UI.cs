@@ -240,11 +240,8 @@ namespace UnityEngine.Video
 
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager
-    {
-        public static void LoadScene(string name) => Console.WriteLine("[SceneManager] load " + name);
-        public static void LoadScene(int index) => Console.WriteLine("[SceneManager] load " + index);
-    }
+    /// <summary>Named only in a using of src/: one empty type.</summary>
+    public class SceneManager { }
 }
 
 namespace UnityEngine.Networking
@@ -256,5 +253,5 @@ namespace UnityEngine.Networking
 namespace UnityEngine.Rendering
 {
     /// <summary>Named only in a using of src/: one empty type.</summary>
-    public enum ShadowCastingMode { Off, On }
+    public class GraphicsSettings { }
 }
