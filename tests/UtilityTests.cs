@@ -20,7 +20,7 @@ public class UtilityTests
     public void EmailMustBeOneAddressAndNothingElse()
     {
         Assert.True(Function.emailIsValid("ada.active@example.com"));
-        Assert.False(Function.emailIsValid("a@example.comb@example.com x"));
+        Assert.False(Function.emailIsValid("ada@example.combob@example.com"));
         Assert.False(Function.emailIsValid("mail: ada@example.com"));
         Assert.False(Function.emailIsValid("ada"));
     }
