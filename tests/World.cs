@@ -64,7 +64,7 @@ public sealed class World : IDisposable
     public void Frame()
     {
         Host.Frame();
-        if (WWW.Busy) System.Threading.Thread.Sleep(5);
+        if (WWW.Busy) System.Threading.Thread.Sleep(10);
     }
 
     public void Run(float seconds)
