@@ -114,7 +114,7 @@ public static class Host
     /// <summary>Presses (pointer down) and releases (pointer up, then click) on an object's handlers.</summary>
     public static void pointer(GameObject go, bool down, bool up)
     {
-        var e = new PointerEventData(EventSystem.current) { pointerPress = go };
+        var e = new PointerEventData(EventSystem.current);
         EventSystem.current?.SetSelectedGameObject(go);
         if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
         if (!up) return;

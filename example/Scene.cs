@@ -156,7 +156,7 @@ public static class Scene
         child(q, "img_spinner", typeof(Image));
         var split = child(q, "slider_split", typeof(Slider));
         split.GetComponent<Slider>().onValueChanged.AddListener(v => view.onSliderChange());
-        child(q, "light_front", typeof(Light));
+        child(q, "light_front");
         child(q, "parent");
         child(q, "img_mask");
         child(q, "scrollbar");

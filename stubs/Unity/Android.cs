@@ -22,7 +22,6 @@ namespace UnityEngine
         public T Call<T>(string method, params object[] args) { Call(method, args); return plain<T>(method); }
         public T GetStatic<T>(string field) { Console.WriteLine("[Android] " + className + "." + field); return plain<T>(field); }
         public T CallStatic<T>(string method, params object[] args) { Call(method, args); return plain<T>(method); }
-        public void CallStatic(string method, params object[] args) => Call(method, args);
         static T plain<T>(string name)
         {
             if (typeof(T) == typeof(string)) return (T)(object)name;
@@ -34,6 +33,5 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
-        public AndroidJavaClass(string className, object[] args) : base(className) { }
     }
 }

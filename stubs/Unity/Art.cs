@@ -9,12 +9,8 @@ using System.Linq;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string h) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
     public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
     public enum FilterMode { Point, Bilinear, Trilinear }
@@ -53,8 +49,6 @@ namespace UnityEngine
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] c) => pixels = (Color[])c.Clone();
         public void Apply() { }
-        public void Apply(bool mip) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
         /// <summary>Reads a blank (black) screen.</summary>
         public void ReadPixels(Rect r, int dx, int dy)
         {
@@ -120,20 +114,12 @@ namespace UnityEngine
             }
             return new Texture2D(8, 8);
         }
-        public bool LoadImage(byte[] bytes)
-        {
-            var t = FromBytes(bytes);
-            width = t.width; height = t.height; pixels = t.pixels;
-            return true;
-        }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { texture = t, rect = r, name = t?.name ?? "" };
-        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot, float pixelsPerUnit) => Create(t, r, pivot);
+        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { texture = t, name = t?.name ?? "" };
     }
 
     public class Shader : Object
@@ -143,7 +129,6 @@ namespace UnityEngine
         {
             lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; }
         }
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
@@ -151,32 +136,11 @@ namespace UnityEngine
         public Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         public Dictionary<string, float> floats = new Dictionary<string, float>();
         public Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        public Color color = Color.white;
-        public Shader shader;
-        public Material() { }
-        public Material(Material m) { name = m.name; textures = new(m.textures); floats = new(m.floats); offsets = new(m.offsets); color = m.color; shader = m.shader; }
-        public Material(Shader s) { shader = s; }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
         public void SetTexture(string n, Texture t) => textures[n] = t;
-        public Texture GetTexture(string n) => textures.TryGetValue(n, out var t) ? t : null;
-        public void SetFloat(string n, float f) => floats[n] = f;
         public void SetFloat(int id, float f) => floats["#" + id] = f;
-        public float GetFloat(string n) => floats.TryGetValue(n, out var f) ? f : 0;
         public float GetFloat(int id) => floats.TryGetValue("#" + id, out var f) ? f : 0;
-        public void SetColor(string n, Color c) => color = c;
         public void SetTextureOffset(string n, Vector2 o) => offsets[n] = o;
         public Vector2 GetTextureOffset(string n) => offsets.TryGetValue(n, out var o) ? o : Vector2.zero;
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 c, Vector3 s) { center = c; size = s; }
-        public Vector3 extents => size * .5f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
     }
 
     public class Renderer : Component
@@ -184,30 +148,23 @@ namespace UnityEngine
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[] { new Material() };
         public Material material { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; } }
-        public Material sharedMaterial { get => material; set => material = value; }
         public Material[] materials { get => (Material[])sharedMaterials.Clone(); set => sharedMaterials = (Material[])value.Clone(); }
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 angularVelocity, velocity;
+        public Vector3 angularVelocity;
         public float maxAngularVelocity = 7;
-        public bool isKinematic, useGravity = true;
         /// <summary>ForceMode.Acceleration: the torque, in the body's frame, changes the angular velocity by itself times the frame's time.</summary>
         public void AddRelativeTorque(Vector3 torque, ForceMode mode)
         {
@@ -218,13 +175,10 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public struct Particle { public Vector3 position; public float remainingLifetime; }
         /// <summary>How many particles are alive: set by the host.</summary>
         public int particleCount;
-        public bool isPlaying => particleCount > 0;
+        public struct Particle { }
         public int GetParticles(Particle[] buffer) => Math.Min(particleCount, buffer.Length);
-        public void Play() { }
-        public void Stop() { }
     }
 
     public class AudioClip : Object
@@ -234,11 +188,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Console.WriteLine("[AudioSource] play " + (clip == null ? "nothing" : clip.name)); }
-        public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { Console.WriteLine("[AudioSource] play " + c?.name); }
     }
 
     public class AnimationClip : Object
@@ -253,18 +204,15 @@ namespace UnityEngine
         public float speed = 1;
         public bool enabled;
         public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
-        public AnimationClip clip;
     }
-    public class Animation : Behaviour, System.Collections.IEnumerable
+    public class Animation : Behaviour
     {
         internal List<AnimationState> states = new List<AnimationState>();
         public AnimationState this[string n] => states.FirstOrDefault(s => s.name == n);
-        public AnimationClip clip;
-        public void AddClip(AnimationClip c, string n) => states.Add(new AnimationState { name = n, length = c.length, clip = c });
+        /// <summary>Host side: a named state of that clip's length.</summary>
+        public void AddClip(AnimationClip c, string n) => states.Add(new AnimationState { name = n, length = c.length });
         public int GetClipCount() => states.Count;
         public bool isPlaying => states.Any(s => s.enabled);
-        public bool IsPlaying(string n) => this[n]?.enabled == true;
-        public bool Play() => states.Count > 0 && Play(states[0].name);
         public bool Play(string n)
         {
             var s = this[n];
@@ -275,9 +223,7 @@ namespace UnityEngine
             return true;
         }
         public void Stop() { foreach (var s in states) s.enabled = false; }
-        public void Stop(string n) { var s = this[n]; if (s != null) s.enabled = false; }
         public void Sample() { }
-        public System.Collections.IEnumerator GetEnumerator() => states.GetEnumerator();
         /// <summary>Moves every playing state by speed x deltaTime; a state past its length stops.</summary>
         internal void tick()
         {
@@ -291,11 +237,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60;
-        public float nearClipPlane = .3f, farClipPlane = 1000;
-        public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
+        public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").FirstOrDefault()?.GetComponent<Camera>();
     }
-    public class Light : Behaviour { public float intensity = 1; public Color color = Color.white; }
 
     public class Canvas : Behaviour
     {
@@ -304,7 +247,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public static class StaticBatchingUtility { public static void Combine(GameObject go) { } }

@@ -34,14 +34,13 @@ namespace UnityEngine
 
         /// <summary>Simulated seconds a frame lasts.</summary>
         public static float frameTime = 1f / 30f;
-        public static int frameCount { get; private set; }
         public static bool quitRequested;
 
         /// <summary>Forgets every object, resource, setting and input: a fresh engine.</summary>
         public static void Reset()
         {
             roots.Clear(); behaviours.Clear(); animations.Clear(); coroutines.Clear(); pendingDestroy.Clear(); resources.Clear();
-            frameCount = 0; quitRequested = false;
+            quitRequested = false;
             Time.reset(); Input.reset(); GUI.reset(); Screen.width = 1024; Screen.height = 768;
             Application.platform = RuntimePlatform.WindowsPlayer;
             Application.openedUrls.Clear();
@@ -75,7 +74,6 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Frame()
         {
-            frameCount++;
             Time.advance(frameTime);
             foreach (var b in live()) if (!b.started && running(b)) { b.started = true; callNamed(b, "Start"); }
             foreach (var b in live()) if (running(b)) callNamed(b, "Update");
@@ -90,7 +88,6 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<MonoBehaviour> live() => behaviours.ToArray().Where(b => !b.destroyed);
-        internal static IEnumerable<MonoBehaviour> liveBehaviours() => live().Where(running);
         internal static bool inScene(GameObject go) => !go.destroyed && !go.transform.root.gameObject.isAsset;
         internal static bool running(Behaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy && inScene(b.gameObject);
 
@@ -181,7 +178,6 @@ namespace UnityEngine
             return c;
         }
         internal static void stopCoroutine(Coroutine c) { if (c != null) { c.done = true; coroutines.Remove(c); } }
-        internal static void stopCoroutine(IEnumerator e) { foreach (var c in coroutines.Where(c => c.stack.Contains(e)).ToArray()) stopCoroutine(c); }
         internal static void stopCoroutines(MonoBehaviour m) { foreach (var c in coroutines.Where(c => c.owner == m).ToArray()) stopCoroutine(c); }
 
         static bool ready(Coroutine c, bool endOfFrame)

@@ -5,26 +5,21 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
-    public class RectOffset { public int left, right, top, bottom; }
+    public class RectOffset { public int left; }
     public class GUIStyleState { public Color textColor = Color.black; public Texture2D background; }
     public class GUIContent
     {
         public string text;
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
     }
     public class GUIStyle
     {
         public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
-        public RectOffset padding = new RectOffset(), margin = new RectOffset();
+        public RectOffset padding = new RectOffset();
         public int fontSize;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool wordWrap;
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { fontSize = other.fontSize; alignment = other.alignment; wordWrap = other.wordWrap; }
         /// <summary>A line of fontSize + 4 for every 60 characters that fit the width at half the font size each.</summary>
         public float CalcHeight(GUIContent c, float width)
         {
@@ -33,10 +28,8 @@ namespace UnityEngine
             return lines * (fontSize + 4);
         }
     }
-    public class GUISkin : Object
-    {
-        public GUIStyle label = new GUIStyle(), button = new GUIStyle(), textField = new GUIStyle(), box = new GUIStyle();
-    }
+
+    public class GUISkin : Object { }
 
     public static class GUI
     {
@@ -63,7 +56,6 @@ namespace UnityEngine
             drawing = new List<string>();
         }
 
-        public static bool Button(Rect r, string text) => Button(r, text, null);
         public static bool Button(Rect r, string text, GUIStyle style)
         {
             lastLabel = "";
@@ -71,13 +63,11 @@ namespace UnityEngine
             clicks.Remove(text);
             return true;
         }
-        public static void Label(Rect r, string text) => Label(r, text, null);
         public static void Label(Rect r, string text, GUIStyle style)
         {
             lastLabel = text;
             if (!string.IsNullOrEmpty(text)) drawing.Add(text);
         }
-        public static void Box(Rect r, string text) { }
         public static void DrawTexture(Rect r, Texture t) { }
         public static void DrawTexture(Rect r, Texture t, ScaleMode m) { }
         static string field(string text)
@@ -87,10 +77,8 @@ namespace UnityEngine
             if (enabled && typed.TryGetValue(label, out string t)) { typed.Remove(label); return t; }
             return text;
         }
-        public static string TextField(Rect r, string text) => field(text);
         public static string TextField(Rect r, string text, GUIStyle style) => field(text);
         public static string TextField(Rect r, string text, int maxLength, GUIStyle style) { string s = field(text); return s.Length > maxLength ? s.Substring(0, maxLength) : s; }
-        public static string PasswordField(Rect r, string text, char mask) => field(text);
         public static string PasswordField(Rect r, string text, char mask, GUIStyle style) => field(text);
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view) => scroll;
         public static void EndScrollView() { }

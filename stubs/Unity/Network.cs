@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
-        public void AddField(string name, int value) => AddField(name, value.ToString());
     }
 
     public class WWW : IDisposable
@@ -63,7 +62,6 @@ namespace UnityEngine
         public void Dispose() { }
 
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
     }
 
     public class AssetBundle : Object

@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) => Engine.destroyLater(o, 0);
         public static void Destroy(Object o, float t) => Engine.destroyLater(o, t);
-        public static void DestroyImmediate(Object o) => Engine.destroyNow(o);
-        public static void DontDestroyOnLoad(Object o) { }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.instantiate(original, parent);
@@ -36,8 +34,6 @@ namespace UnityEngine
         }
         public static Object Instantiate(Object original) => Engine.instantiate(original, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation);
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.liveBehaviours().OfType<T>().FirstOrDefault();
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -57,10 +53,6 @@ namespace UnityEngine
             this.name = name;
             components.Add(new RectTransform { gameObject = this });
             Engine.roots.Add(this);
-        }
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types) AddComponent(t);
         }
 
         public Transform transform => (Transform)components[0];
@@ -122,7 +114,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + method + " has no receiver on " + name);
         }
 
-        public bool CompareTag(string t) => tag == t;
 
         public static GameObject Find(string path)
         {
@@ -143,7 +134,6 @@ namespace UnityEngine
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.sceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
     }
 
     public class Component : Object
@@ -157,18 +147,8 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
         public void SendMessage(string method) => gameObject.SendMessage(method);
         public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
-        public bool CompareTag(string t) => gameObject.tag == t;
     }
 
     public class Behaviour : Component
@@ -192,17 +172,5 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
-        public Coroutine StartCoroutine(string method) =>
-            Engine.startCoroutine(this, (IEnumerator)Engine.findMethod(GetType(), method, 0).Invoke(this, null));
-        public void StopCoroutine(Coroutine c) => Engine.stopCoroutine(c);
-        public void StopCoroutine(IEnumerator e) => Engine.stopCoroutine(e);
-        public void StopAllCoroutines() => Engine.stopCoroutines(this);
-        public void Invoke(string method, float time) => StartCoroutine(invokeCo(method, time));
-        IEnumerator invokeCo(string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.call(this, Engine.findMethod(GetType(), method, 0), new object[0]);
-        }
-        public static void print(object o) => Debug.Log(o);
     }
 }

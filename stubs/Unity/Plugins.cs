@@ -24,13 +24,11 @@ namespace UnityEngine.UI.Extensions
     public class HorizontalScrollSnap : MonoBehaviour
     {
         public int pageCount { get; private set; }
-        public int CurrentPage { get; private set; }
         public IEnumerator Start()
         {
             Transform content = transform.Find("content");
             pageCount = 0;
             if (content != null) foreach (Transform t in content) if (!t.gameObject.destroyed) pageCount++;
-            CurrentPage = 0;
             yield return null;
         }
     }

@@ -12,9 +12,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup => time;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float timeScale = 1;
-        public static int frameCount => Engine.frameCount;
         internal static void reset() { deltaTime = 0; time = 0; }
         internal static void advance(float dt) { deltaTime = dt; time += dt; }
     }
@@ -36,7 +33,6 @@ namespace UnityEngine
         public static string persistentDataPath = Path.GetTempPath();
         public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static List<string> openedUrls = new List<string>();
         public static void Quit()
         {
@@ -75,24 +71,18 @@ namespace UnityEngine
         public static bool HasKey(string k) => values.ContainsKey(k);
         public static string GetString(string k) => GetString(k, "");
         public static string GetString(string k, string def) => values.TryGetValue(k, out var v) ? v : def;
-        public static int GetInt(string k, int def = 0) => values.TryGetValue(k, out var v) && int.TryParse(v, out int i) ? i : def;
-        public static float GetFloat(string k, float def = 0) => values.TryGetValue(k, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : def;
         public static void SetString(string k, string v) { values[k] = v; save(); }
         public static void SetInt(string k, int v) { values[k] = v.ToString(); save(); }
-        public static void SetFloat(string k, float v) { values[k] = v.ToString(System.Globalization.CultureInfo.InvariantCulture); save(); }
         public static void DeleteKey(string k) { values.Remove(k); save(); }
-        public static void DeleteAll() { values.Clear(); save(); }
-        public static void Save() => save();
     }
 
     public static class Debug
     {
         public static List<string> errors = new List<string>();
-        /// <summary>Host side: Log and LogWarning print nothing while quiet.</summary>
+        /// <summary>Host side: Log prints nothing while quiet.</summary>
         public static bool quiet;
         static string line(object o) => (o + "").Replace("\r", "").Replace("\n", " ");
         public static void Log(object o) { if (!quiet) Console.WriteLine(line(o)); }
-        public static void LogWarning(object o) { if (!quiet) Console.WriteLine("Warning: " + line(o)); }
         public static void LogError(object o) { errors.Add(o + ""); Console.WriteLine("Error: " + line(o)); }
         public static void LogException(Exception e) { errors.Add(e.ToString()); Console.WriteLine("Exception: " + line(e.GetType().Name + ": " + e.Message)); }
     }
@@ -101,7 +91,6 @@ namespace UnityEngine
     {
         public static Object Load(string path) => Engine.resources.TryGetValue(path, out var o) ? o : null;
         public static Object Load(string path, Type t) { var o = Load(path); return o != null && t.IsInstanceOfType(o) ? o : null; }
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
         public static void UnloadUnusedAssets() { }
     }
 
@@ -110,12 +99,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
-        public float deltaTime;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     /// <summary>Input fed by the host for the next frame; Down and Up last one frame.</summary>
@@ -126,11 +112,10 @@ namespace UnityEngine
         static List<Touch> _touches = new List<Touch>();
         public static Vector3 mousePosition;
         public static Vector2 mouseScrollDelta;
-        static Dictionary<string, float> axes = new Dictionary<string, float>();
 
         internal static void reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); _touches.Clear(); axes.Clear();
+            held.Clear(); down.Clear(); up.Clear(); _touches.Clear();
             mouse = new bool[3]; mouseDown = new bool[3]; mouseUp = new bool[3];
             mousePosition = Vector3.zero; mouseScrollDelta = Vector2.zero;
         }
@@ -145,14 +130,13 @@ namespace UnityEngine
         // host side
         public static void PressKey(KeyCode k) { held.Add(k); down.Add(k); }
         public static void ReleaseKey(KeyCode k) { held.Remove(k); up.Add(k); }
-        public static void SetAxis(string name, float v) => axes[name] = v;
         /// <summary>A touch (finger 0) and the left button at a screen point (origin bottom left).</summary>
         public static void Pointer(float x, float y, TouchPhase phase)
         {
             Vector2 p = new Vector2(x, y);
             Vector2 last = _touches.Count > 0 ? _touches[0].position : p;
             _touches.Clear();
-            _touches.Add(new Touch { position = p, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : p - last, phase = phase, deltaTime = Time.deltaTime, tapCount = 1 });
+            _touches.Add(new Touch { position = p, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : p - last, phase = phase });
             mousePosition = new Vector3(x, y, 0);
             if (phase == TouchPhase.Began) { mouse[0] = true; mouseDown[0] = true; }
             if (phase == TouchPhase.Ended) { mouse[0] = false; mouseUp[0] = true; }
@@ -160,15 +144,11 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => up.Contains(k);
         public static bool GetMouseButton(int b) => mouse[b];
         public static bool GetMouseButtonDown(int b) => mouseDown[b];
         public static bool GetMouseButtonUp(int b) => mouseUp[b];
-        public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
         public static int touchCount => _touches.Count;
         public static Touch[] touches => _touches.ToArray();
         public static Touch GetTouch(int i) => _touches[i];
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled = true;
     }
 }

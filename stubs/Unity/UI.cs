@@ -16,8 +16,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
-        public void RemoveListener(UnityAction a) => calls.Remove(a);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             foreach (var c in calls.ToArray())
@@ -31,8 +29,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 v)
         {
             foreach (var c in calls.ToArray())
@@ -50,15 +46,10 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem es) { }
-        public GameObject selectedObject;
     }
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem es) : base(es) { }
-        public Vector2 position;
-        public Vector2 delta;
-        public GameObject pointerPress;
-        public GameObject pointerEnter;
     }
 
     public interface IEventSystemHandler { }
@@ -96,15 +87,11 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1;
-        public bool preserveAspect;
     }
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public struct ColorBlock
@@ -123,7 +110,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public Graphic targetGraphic;
         Selectable sibling(int step)
         {
             if (transform.parent == null) return null;
@@ -157,7 +143,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0;
         public float maxValue = 1;
-        public bool wholeNumbers;
         float _value;
         public float value
         {
@@ -168,18 +153,15 @@ namespace UnityEngine.UI
                 if (v != _value) { _value = v; onValueChanged.Invoke(v); }
             }
         }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, _value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
     }
 
     public class InputField : Selectable, IPointerClickHandler
     {
         public class SubmitEvent : UnityEvent<string> { }
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public SubmitEvent onValueChanged = new SubmitEvent();
         string _text = "";
         public string text { get => _text; set { _text = value ?? ""; onValueChanged.Invoke(_text); } }
         public void OnPointerClick(PointerEventData e) => Select();
-        public void ActivateInputField() => Select();
     }
 
     public class Dropdown : Selectable
@@ -190,16 +172,12 @@ namespace UnityEngine.UI
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
         int _value;
         public int value { get => _value; set { int v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1)); if (v != _value) { _value = v; onValueChanged.Invoke(v); } } }
-        public void ClearOptions() => options.Clear();
-        public void AddOptions(List<OptionData> o) => options.AddRange(o);
-        public void RefreshShownValue() { }
     }
 
     public class LayoutGroup : UIBehaviour { }
@@ -208,12 +186,6 @@ namespace UnityEngine.UI
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing = Vector2.zero;
     }
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content;
-        public Vector2 normalizedPosition;
-    }
-    public class Scrollbar : Selectable { public float value; }
 }
 
 namespace UnityEngine.Video
@@ -233,8 +205,6 @@ namespace UnityEngine.Video
             frameCount = isPrepared ? 300UL : 0;
         }
         public void Play() { isPlaying = true; Console.WriteLine("[VideoPlayer] play " + url); }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; frame = 0; }
     }
 }
 
