@@ -102,6 +102,25 @@ public class SecurityTests
         Assert.Equal("You need to have checked 'Remember me' the last time you logged in for an 'offline' session", info());
     }
 
+    [Fact]
+    public void AServerThatNeverAnswersTimesOutToTheNoConnectionMessage()
+    {
+        using var w = new World(serve: false);
+        var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, int.Parse(w.url.Split(':')[2]));
+        silent.Start();
+        try
+        {
+            w.Start();
+            w.Run(5);
+            Assert.True(WWWCall.isRequesting());
+            Assert.Equal("", info());
+
+            w.Until(() => info() == "No internet connexion detected.", 10);
+            Assert.False(WWWCall.isRequesting());
+        }
+        finally { silent.Stop(); }
+    }
+
     static void fillSignup(World w, string first, string email, string password = "pw")
     {
         w.Do("click login/btn_signup", "type signup/input_firstName " + first, "type signup/input_lastName Lee",
