@@ -79,16 +79,11 @@ public static class Host
             case "gui-click": GUI.Click(rest); break;
             case "gui-type":
                 {
-                    // The label is the field's label as drawn: the text up to the last space is the label
-                    // when the label has spaces, so "gui-type EMAIL a@b" or "gui-type FIRST NAME* Ann".
-                    int i = rest.IndexOf(' ');
-                    string label = rest.Substring(0, i), text = rest.Substring(i + 1);
-                    if (label == "FIRST" || label == "LAST" || label == "JOB" || label == "PHONE" || label == "NPI")
-                    {
-                        int j = text.IndexOf(' ');
-                        label += " " + text.Substring(0, j);
-                        text = text.Substring(j + 1);
-                    }
+                    // The label is the longest one drawn last frame that starts the line, so a label may
+                    // hold spaces: "gui-type EMAIL a@b" or "gui-type FIRST NAME* Ann".
+                    string label = GUI.labels.Where(l => rest.StartsWith(l + " ")).OrderByDescending(l => l.Length)
+                        .FirstOrDefault() ?? rest.Split(' ')[0];
+                    string text = rest.Substring(label.Length + 1);
                     GUI.Type(label, text);
                     break;
                 }
