@@ -32,34 +32,43 @@ public static class Host
     {
         string[] w = line.Trim().Split(' ', 2);
         string rest = w.Length > 1 ? w[1] : "";
+        var (path, arg) = split(rest);
         switch (w[0])
         {
-            case "click": pointer(find(rest), true, true); break;
+            case "click": pointer(find(path), true, true); break;
             case "hold":
                 {
-                    int i = rest.LastIndexOf(' ');
-                    var go = find(rest.Substring(0, i));
+                    var go = find(path);
                     pointer(go, true, false);
-                    later.Add((Time.time + number(rest.Substring(i + 1)), () => pointer(go, false, true)));
+                    later.Add((Time.time + number(arg), () => pointer(go, false, true)));
                     break;
                 }
-            case "type":
+            case "hover":
                 {
-                    string[] a = rest.Split(' ', 2);
-                    find(a[0]).GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
+                    var go = find(path);
+                    var e = new PointerEventData(EventSystem.current);
+                    if (arg == "on") foreach (var h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(e);
+                    else foreach (var h in go.GetComponents<IPointerExitHandler>()) h.OnPointerExit(e);
                     break;
                 }
-            case "toggle":
+            case "type": find(path).GetComponent<InputField>().text = arg; break;
+            case "toggle": find(path).GetComponent<Toggle>().isOn = arg == "on"; break;
+            case "select": find(path).GetComponent<Dropdown>().value = (int)number(arg); break;
+            case "slide":
                 {
-                    string[] a = rest.Split(' ');
-                    find(a[0]).GetComponent<Toggle>().isOn = a[1] == "on";
+                    var go = find(path);
+                    var e = new PointerEventData(EventSystem.current);
+                    foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+                    go.GetComponent<Slider>().value = number(arg);
+                    foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
                     break;
                 }
             case "key":
                 {
-                    var k = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
-                    Input.PressKey(k);
-                    later.Add((Time.time + Engine.frameTime, () => Input.ReleaseKey(k)));
+                    // A chord such as LeftShift+Tab: every key held for one frame.
+                    var keys = rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
+                    keys.ForEach(Input.PressKey);
+                    later.Add((Time.time + Engine.frameTime, () => keys.ForEach(Input.ReleaseKey)));
                     break;
                 }
             case "touch":
@@ -71,7 +80,7 @@ public static class Host
                 }
             case "tap":
                 {
-                    var go = find(rest);
+                    var go = find(path);
                     go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
                     go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
                     break;
@@ -89,8 +98,8 @@ public static class Host
                 }
             case "message":
                 {
-                    string[] a = rest.Split(' ', 3);
-                    find(a[0]).SendMessage(a[1], a.Length > 2 ? a[2] : null);
+                    string[] a = arg.Split(' ', 2);
+                    find(path).SendMessage(a[0], a.Length > 1 ? a[1] : null);
                     break;
                 }
             case "wait": waitUntil = Time.time + number(rest); break;
@@ -104,9 +113,28 @@ public static class Host
 
     static float number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-    static GameObject find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
+    /// <summary>Splits "PATH ARG" for the commands that take a path: in double quotes when it holds a space.</summary>
+    static (string path, string arg) split(string s)
+    {
+        bool quoted = s.StartsWith("\"");
+        int end = quoted ? s.IndexOf('"', 1) : s.IndexOf(' ');
+        if (quoted) return (s.Substring(1, end - 1), s.Substring(end + 1).TrimStart());
+        return end < 0 ? (s, "") : (s.Substring(0, end), s.Substring(end + 1));
+    }
 
-    /// <summary>Presses (pointer down) and releases (pointer up, then click) on an object's handlers.</summary>
+    /// <summary>The active object at path; PATH#N is the Nth of the siblings that share that name.</summary>
+    static GameObject find(string path)
+    {
+        int i = path.LastIndexOf('#'), n = 1;
+        if (i > 0 && int.TryParse(path.Substring(i + 1), out int k)) { n = k; path = path.Substring(0, i); }
+        var go = GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
+        if (n == 1 || go.transform.parent == null) return go;
+        return go.transform.parent.Cast<Transform>().Where(t => t.name == go.name && t.gameObject.activeSelf)
+            .Select(t => t.gameObject).ElementAtOrDefault(n - 1) ?? throw new ArgumentException("no active object " + path + "#" + n);
+    }
+
+    /// <summary>Presses (pointer down) and releases (pointer up, click, then pointer exit, as a touch ends)
+    /// on an object's handlers.</summary>
     public static void pointer(GameObject go, bool down, bool up)
     {
         var e = new PointerEventData(EventSystem.current);
@@ -115,6 +143,7 @@ public static class Host
         if (!up) return;
         foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
         foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+        foreach (var h in go.GetComponents<IPointerExitHandler>()) h.OnPointerExit(e);
     }
 
     /// <summary>The open screen and the texts, buttons, toggles and images under it that are active.</summary>

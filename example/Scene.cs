@@ -53,16 +53,18 @@ public static class Scene
         foreach (string s in new[] { "Overlay", "Background" }) child(canvas, s, typeof(Image));
 
         var loading = child(canvas, "Loading", typeof(LoadingView));
-        var spinner = child(child(loading, "img_background", typeof(Image)), "spinner", typeof(Spinner), typeof(CanvasGroup));
+        var background = child(loading, "img_background", typeof(Image));
+        background.GetComponent<Image>().color = new Color(0, 0, 0, 0);
+        var spinner = child(background, "spinner", typeof(Spinner), typeof(CanvasGroup));
         child(spinner, "circle", typeof(Image));
 
         var downloading = child(canvas, "Downloading", typeof(DownloadingView));
         var dv = downloading.GetComponent<DownloadingView>();
-        dv.slider = child(downloading, "slider", typeof(Slider));
         dv.loader = child(downloading, "panel", typeof(Image));
-        dv.message = child(downloading, "message", typeof(Text)).GetComponent<Text>();
+        dv.slider = child(dv.loader, "slider", typeof(Slider));
+        dv.message = child(dv.loader, "message", typeof(Text)).GetComponent<Text>();
 
-        var security = child(canvas, "Security");
+        var security = child(canvas, "Security", typeof(Tab));
         if (imguiLogin)
         {
             var login = security.AddComponent<Login>();

@@ -114,7 +114,7 @@ public class FamilyView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns true as soon as any resource that applies to this platform is missing or fails its
+	/// Returns true as soon as any enabled resource that applies to this platform is missing or fails its
 	/// MD5 check; an empty resource list yields false.
 	/// </summary>
 	bool needSynch()
@@ -158,7 +158,7 @@ public class FamilyView : MonoBehaviour
                 }
             
 
-                if (available)
+                if (available && !r.isDisabled())
 				{					
 					if(!IOData.Exists(filePath) || (IOData.Exists(filePath) && r.getMd5Hash() != IOData.getMd5(filePath))) // if the file have already been deleted or the hash is not the same
 					{

@@ -72,6 +72,7 @@ public class Fields : Hashtable, IXmlSerializable
         }
 
         reader.ReadEndElement();
+        reader.ReadEndElement();
     }
 
 

@@ -811,7 +811,7 @@ public class QUABETROView : MonoBehaviour {
 
         emailBody += Vars.returnHtml(Texts._("mail_body_form_send_file_after"));
 
-        // The device's mail program gets the mail; it answers with mailComposerFinished.
+        // Hands the mail to the device's mail program.
         Application.OpenURL("mailto:" + destination + "?subject=" + System.Uri.EscapeDataString(subject) + "&body=" + System.Uri.EscapeDataString(emailBody));
     }
 
@@ -1142,6 +1142,18 @@ public class QUABETROView : MonoBehaviour {
             yield return StartCoroutine(IOData.LoadTexture(url, value => { t = value; }));
 
             r.setSprite(Function.GetSprite(t));
+        }
+
+        // The media buttons' thumbnails; a media without one has a null entry.
+        foreach (List<Resource> thumbnails in new[] { p.videosThumbnail, p.pdfsThumbnail, p.imagesThumbnail })
+        {
+            foreach (Resource r in thumbnails)
+            {
+                if (r == null)
+                    continue;
+                yield return StartCoroutine(r.loadTexture());
+                r.setSprite(Function.GetSprite(r.getTexture()));
+            }
         }
 
         foreach (Resource r in p.images)

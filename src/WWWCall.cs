@@ -44,7 +44,7 @@ public static class WWWCall{
 	/// The hash the sign-in server keeps as user_password: SHA-256 of salt and password, in hex.
 	/// </summary>
 	public static string computePassword(string password, string salt){
-		byte[] hash = SHA256.HashData (Encoding.UTF8.GetBytes (salt + password));
+		byte[] hash = SHA256.Create ().ComputeHash (Encoding.UTF8.GetBytes (salt + password));
 		StringBuilder sb = new StringBuilder ();
 		foreach (byte b in hash) {
 			sb.Append (b.ToString ("x2"));

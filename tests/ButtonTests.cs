@@ -32,20 +32,19 @@ public class ButtonTests
         var dark = button("dark", typeof(ButtonHover));
         var light = button("light", typeof(ButtonHoverLight));
         Color blue = new Color(29f / 255f, 78f / 255f, 124f / 255f), blueLight = new Color(134f / 255f, 158f / 255f, 183f / 255f);
-        var e = new PointerEventData(EventSystem.current);
 
         Assert.Equal(Color.black, dark.GetComponent<Button>().colors.normalColor);
         dark.GetComponent<ButtonHover>().setColor(new Color(1, 0.5f, 0));
         Assert.Equal(new Color(0.9f, 0.45f, 0, 0.9f), dark.GetComponent<Button>().colors.highlightedColor);
         Assert.Equal(new Color(0.8f, 0.4f, 0, 0.8f), dark.GetComponent<Button>().colors.pressedColor);
-        dark.GetComponent<ButtonHover>().OnPointerEnter(e);
+        w.Do("hover dark on");
         Assert.Equal(Color.white, icon(dark));
 
         Assert.Equal(blue, icon(light));
-        light.GetComponent<ButtonHoverLight>().OnPointerEnter(e);
+        w.Do("hover light on");
         Assert.Equal(blueLight, icon(light));
         Assert.Equal(blueLight, light.transform.Find("Text").GetComponent<Text>().color);
-        light.GetComponent<ButtonHoverLight>().OnPointerExit(e);
+        w.Do("hover light off");
         Assert.Equal(blue, icon(light));
     }
 
@@ -82,30 +81,15 @@ public class ButtonTests
     }
 
     [Fact]
-    public void TabAndShiftTabMoveBetweenFields()
+    public void TabAndShiftTabMoveBetweenTheLoginFields()
     {
         using var w = new World().Start();
-        var form = new GameObject("form");
-        form.SetActive(false);
-        form.AddComponent<Tab>();
-        var fields = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            fields[i] = new GameObject("field" + i);
-            fields[i].transform.SetParent(form.transform);
-            fields[i].AddComponent<InputField>();
-        }
-        form.SetActive(true);
-        w.Frame();
-        EventSystem.current.SetSelectedGameObject(fields[0]);
 
-        w.Do("key Tab", "key Tab");
-        Assert.Equal(fields[2], EventSystem.current.currentSelectedGameObject);
+        w.Do("click login/input_email", "key Tab");
+        Assert.Equal(World.Find("login/input_password"), EventSystem.current.currentSelectedGameObject);
 
-        Input.PressKey(KeyCode.LeftShift);
-        w.Do("key Tab");
-        Input.ReleaseKey(KeyCode.LeftShift);
-        Assert.Equal(fields[1], EventSystem.current.currentSelectedGameObject);
+        w.Do("key LeftShift+Tab");
+        Assert.Equal(World.Find("login/input_email"), EventSystem.current.currentSelectedGameObject);
     }
 
     [Fact]

@@ -41,14 +41,15 @@ public class DataStoreTests
     {
         using var w = new World(serve: false);
         string path = Path.Combine(IOData.path, "t.xml");
-        File.WriteAllText(path, "<Table><OccurrenceList><Occurrence><hashtable><fields>"
-            + "<field><key>lang_id</key><value>2</value></field><field><key>lang_name</key><value>English</value></field>"
-            + "</fields></hashtable></Occurrence></OccurrenceList></Table>");
+        string row(int id, string name) => "<Occurrence><hashtable><fields><field><key>lang_id</key><value>" + id
+            + "</value></field><field><key>lang_name</key><value>" + name + "</value></field></fields></hashtable></Occurrence>";
+        File.WriteAllText(path, "<Table><OccurrenceList>" + row(2, "English") + "\n  " + row(3, "Deutsch") + "</OccurrenceList></Table>");
 
-        Lang l = Table.LoadFromTextPath(path).getFirstOccurrenceAs<Lang>();
+        Lang[] l = Table.LoadFromTextPath(path).getOccurrencesAsArray<Lang>();
 
-        Assert.Equal(2, l.getId());
-        Assert.Equal("English", l.getName());
+        Assert.Equal(2, l.Length);
+        Assert.Equal("English", l[0].getName());
+        Assert.Equal(3, l[1].getId());
     }
 
     [Fact]

@@ -27,23 +27,24 @@ public class ListTests
     }
 
     [Fact]
-    public void SyncButtonDownloadsThisPlatformsFilesThenGoes()
+    public void SyncButtonDownloadsThisPlatformsEnabledFilesThenGoes()
     {
         using var w = new World().AtFamily();
-        var slider = Main.Instance.screens.Find(g => g.name == "Downloading").transform.Find("slider").GetComponent<Slider>();
+        var slider = Main.Instance.screens.Find(g => g.name == "Downloading").transform.Find("panel/slider").GetComponent<Slider>();
         float seen = 0;
         slider.onValueChanged.AddListener(v => seen = System.Math.Max(seen, v));
 
         w.Do("click DlAllRessources/btn_family");
         Assert.True(World.Find("Downloading/panel").activeSelf);
-        Assert.Equal("Synchronisation des ressources en cours", title("Downloading/message"));
+        Assert.Equal("Synchronisation des ressources en cours", title("Downloading/panel/message"));
         w.Until(() => World.Find("DlAllRessources") == null && World.Find("famiily_1") != null);
 
         Assert.Equal(Vars.resources.Count, slider.maxValue);
         Assert.Equal(slider.maxValue, seen);
-        Assert.Null(World.Find("Downloading/panel"));
+        Assert.Null(World.Find("message"));
         Assert.True(IOData.Exists("data/20/loader_win.bundle") && IOData.Exists("data/48/contact_form.html"));
         Assert.False(IOData.Exists("data/21/loader_android.bundle") || IOData.Exists("data/22/loader_ios.bundle"));
+        Assert.False(IOData.Exists("data/54/old_brochure.pdf"));
         Assert.Empty(Debug.errors);
 
         File.Delete(IOData.path + "data/20/loader_win.bundle");
@@ -60,8 +61,7 @@ public class ListTests
         var buttons = World.Find("Lang/lang_parent_line").transform.Cast<Transform>().ToList();
         Assert.Equal(new[] { "Français", "English" }, buttons.Select(b => b.Find("Text").GetComponent<Text>().text));
         Assert.Equal(12, buttons[1].GetComponent<Image>().sprite.texture.height);
-        Host.pointer(buttons[1].gameObject, true, true);
-        w.Frame();
+        w.Do("click Lang/lang_parent_line/btn_lang(Clone)#2");
 
         Assert.Equal("2", PlayerPrefs.GetString("lang"));
         Assert.Equal("Family", Vars.state);
@@ -78,8 +78,7 @@ public class ListTests
         var dropdown = World.Get<Dropdown>("Dropdown_lang");
         Assert.Equal(new[] { "Français", "English" }, dropdown.options.Select(o => o.text));
 
-        dropdown.value = 1;
-        w.Frame();
+        w.Do("select Dropdown_lang 1");
 
         Assert.Equal("2", PlayerPrefs.GetString("lang"));
         Assert.Equal("Mixers", title("famiily_2/btn_family/txt_title"));
@@ -136,6 +135,7 @@ public class ListTests
         using var w = new World().AtFamily();
         var image = new GameObject("target").AddComponent<Image>();
         var background = World.Get<Image>("Loading/img_background");
+        Assert.Equal(new Color(0, 0, 0, 0), background.color);
 
         Main.Instance.downloadImage(45, image);
         Assert.Equal(1, DownloadImage.Count);

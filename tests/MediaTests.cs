@@ -50,9 +50,7 @@ public class MediaTests
         Assert.True(player.isPlaying);
         Assert.Equal(300, slider.maxValue);
 
-        World.Find("video/Image/slider_slider").GetComponent<Listener>().OnBeginDrag(null);
-        slider.value = 150;
-        w.Frame();
+        w.Do("slide video/Image/slider_slider 150");
         Assert.Equal(150, player.frame);
         Assert.Equal(150, slider.value);
     }
@@ -62,7 +60,7 @@ public class MediaTests
     {
         using var w = new World().Start();
 
-        AndroidNativeFunctions.Instance.openPDF("/sdcard/brochure.pdf");
+        w.Do("message \"Main Camera\" openPDF /sdcard/brochure.pdf");
 
         Assert.Equal("startActivity", AndroidJavaObject.calls.Last());
         Assert.Empty(Debug.errors);
@@ -74,8 +72,11 @@ public class MediaTests
         using var w = new World().Viewer();
         Assert.False(World.Get<Button>("btn_send").interactable);
 
-        w.Do("hold btn_video_40 1.2");
-        w.Run(1.3f);
+        w.Do("click btn_video_40");
+        w.Run(2);
+        Assert.Empty(Vars.toSend);
+        w.Do("hold btn_video_40 1.5");
+        w.Run(1.6f);
         Assert.True(badge("btn_video_40"));
         Assert.True(World.Get<Button>("btn_send").interactable);
         w.Do("hold btn_video_40 1.2");

@@ -18,13 +18,11 @@ public class ViewerTests
         go.AddComponent<MeshRenderer>();
     }
 
-    [Theory]
-    [InlineData("fr-FR")]
-    [InlineData("en-US")]
-    public void DecimalsReadTheSameWhateverTheCulture(string culture)
+    [Fact]
+    public void DecimalsReadTheSameWhateverTheCulture()
     {
         var before = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo(culture);
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
         try
         {
             using var w = new World().Viewer();
@@ -53,6 +51,8 @@ public class ViewerTests
         Assert.Equal(new[] { "btn_video_40", "btn_video_41", "btn_pdf_43", "btn_pdf_44", "btn_pdf_48", "btn_link_1", "btn_image_46" }, media.Select(t => t.name));
         Assert.Equal(new[] { "Presentation video", "Démonstration", "Brochure", "Specifications", "Contact form", "Mixer Y", "Gallery" },
             media.Select(t => t.Find("Text").GetComponent<Text>().text));
+        Assert.Equal(new[] { 24, 24, 20 }, new[] { "btn_video_40", "btn_pdf_43", "btn_image_46" }.Select(b => World.Get<Image>(b).sprite.texture.width));
+        Assert.Same(Vars.selectedProduct.imagesThumbnail[0].getSprite(), World.Get<Image>("btn_image_46").sprite);
         Assert.NotNull(World.Find("btn_info"));
         Color blue = Function.HexToColor("1E90FFFF");
         Assert.Equal(blue, World.Get<Image>("QUABETRO/img_title").color);

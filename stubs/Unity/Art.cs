@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -26,7 +25,6 @@ namespace UnityEngine
         public FilterMode filterMode;
         public int anisoLevel;
         public float mipMapBias;
-        public TextureWrapMode wrapMode;
     }
 
     public class Texture2D : Texture
@@ -40,8 +38,8 @@ namespace UnityEngine
         }
         int index(int x, int y)
         {
-            x = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(x, 0, width - 1) : ((x % width) + width) % width;
-            y = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(y, 0, height - 1) : ((y % height) + height) % height;
+            x = ((x % width) + width) % width;
+            y = ((y % height) + height) % height;
             return y * width + x;
         }
         public Color GetPixel(int x, int y) => pixels[index(x, y)];

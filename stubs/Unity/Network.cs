@@ -14,7 +14,7 @@ namespace UnityEngine
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(100) };
         readonly Task task;
@@ -59,7 +59,6 @@ namespace UnityEngine
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public Texture2D texture => Texture2D.FromBytes(_error == null ? bytes : null);
         public AssetBundle assetBundle { get { task.Wait(); return _error == null ? new AssetBundle { name = Path.GetFileName(url) } : null; } }
-        public void Dispose() { }
 
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
     }
