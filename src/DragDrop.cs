@@ -36,7 +36,7 @@ public class DragDrop : MonoBehaviour {
 
 		// Canvas-unit area spanning 30% of the screen from each edge; note Rect takes width and
 		// height, not a far corner.
-		middle = new Rect (margin * Screen.width/Main.Instance.canvas.scaleFactor, margin*Screen.height/Main.Instance.canvas.scaleFactor, (1-margin) * Screen.width/Main.Instance.canvas.scaleFactor, (1-margin) * Screen.height/Main.Instance.canvas.scaleFactor);
+		middle = new Rect (margin * Screen.width/Main.Instance.canvas.scaleFactor, margin*Screen.height/Main.Instance.canvas.scaleFactor, (1-2*margin) * Screen.width/Main.Instance.canvas.scaleFactor, (1-2*margin) * Screen.height/Main.Instance.canvas.scaleFactor);
 
 		imageComponent = this.gameObject.GetComponent<Image> ();
 

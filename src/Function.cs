@@ -145,6 +145,7 @@ public static class Function{
         tex.ReadPixels(new Rect(0,0,width,height),0,0);
         tex.Apply();
         byte[] bytes = tex.EncodeToPNG();
+        UnityEngine.Object.Destroy(tex);
         DateTime date = DateTime.Now;
         string datestring = date.Year.ToString() + date.Month.ToString("d2") + date.Day.ToString("d2") + "_" + date.Hour.ToString("d2") + date.Minute.ToString("d2") + date.Second.ToString("d2");
         IOData.SavePictureInGallery ("BelteNo_Screenshot_" + datestring + ".png",bytes);

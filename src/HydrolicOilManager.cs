@@ -526,6 +526,9 @@ public class HydrolicOilManager
     public void stopAxis(int index)
     {
         axes[index].setIsMoving(false);
+        // A divided axis drove the next index too, so that one stops with it.
+        if (axes[index].isDivided())
+            stopAxis(index + 1);
     }
 
     public float getRotationFleche()

@@ -42,11 +42,10 @@ public static class IOData{
 		f.Close ();
 	}
     public static IEnumerator LoadTexture(string filename, System.Action<Texture2D> texture){
-        w = new WWW("file://" + path + filename);
+        WWW w = new WWW("file://" + path + filename);
         yield return w;
         texture(w.texture);
     }
-    static WWW w; 
     
 	public static void SavePictureInGallery(string filename, byte[] bytes){
         string path_gallery = "/mnt/sdcard/Vision/";

@@ -153,6 +153,10 @@ public class Joysticks : MonoBehaviour {
 
 
         }
+		else
+		{
+            hydrolicOilManager.stopAxis(0);
+        }
 
 		// Horizontal
 
@@ -199,8 +203,7 @@ public class Joysticks : MonoBehaviour {
 		else 
 		{
 
-            // Axis 0 is stopped by the left horizontal dead zone, not the vertical one.
-            hydrolicOilManager.stopAxis(0);
+            hydrolicOilManager.stopAxis(3);
 
 
         }

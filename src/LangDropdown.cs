@@ -12,6 +12,9 @@ public class LangDropdown : MonoBehaviour {
 	void OnEnable()
 	{
 		menuDeroulant = GameObject.Find("Dropdown_lang").gameObject;
+		// The listener of the last enable goes first, so it neither fires during the refill nor
+		// stays beside the new one.
+		menuDeroulant.GetComponent<Dropdown> ().onValueChanged.RemoveAllListeners ();
 		// Options and langList are cleared and refilled together, so a dropdown index always
 		// points to the same language in langList.
 		menuDeroulant.GetComponent<Dropdown> ().options.Clear ();
@@ -29,8 +32,6 @@ public class LangDropdown : MonoBehaviour {
 		}
 
 		m_Dropdown = menuDeroulant.GetComponent<Dropdown> ();
-		// This listener is added again on every enable, so earlier listeners stay attached
-		// alongside the new one.
 		m_Dropdown.onValueChanged.AddListener(delegate {
 			PlayerPrefs.SetString("lang",langList[m_Dropdown.value].getId().ToString());
 			Vars.setLang(langList[m_Dropdown.value]);

@@ -11,7 +11,7 @@ using UnityEngine.Networking;
 public class Login: MonoBehaviour
 {
     #region Variables
-    public string _baseUrl = "http://security.example";
+    public string _baseUrl = "https://security.example";
     public string _scriptFolder = "/";
     public static string baseUrl="";
     public static string scriptFolder="";
@@ -355,6 +355,7 @@ public class Login: MonoBehaviour
                             kbDefault.active = false;
 
                         }
+                        userPassword = userPassword.Trim();
                         _error = "";
 
                         if (WWWCall.hasConnection)
@@ -478,7 +479,7 @@ public class Login: MonoBehaviour
                         {
                           _error = verifyingConnectionString;
   
-                            StartCoroutine(ping());
+                            StartCoroutine(ping(next: true));
                         }
 
                     }
@@ -589,9 +590,10 @@ public class Login: MonoBehaviour
         {
             case "mail":
 
-                if (!keyboardIsOpen)
+                if (!keyboardIsOpen || kbMail == null)
                     {
-                kbMail = TouchScreenKeyboard.Open(tempString, TouchScreenKeyboardType.EmailAddress, false);
+                kbMail = TouchScreenKeyboard.Open(userMail, TouchScreenKeyboardType.EmailAddress, false);
+                kbDefault = null;
                         keyboardIsOpen = true;
                     }
                     if (kbMail.done)
@@ -609,9 +611,10 @@ public class Login: MonoBehaviour
 
             case "password":
 
-                if (!keyboardIsOpen)
+                if (!keyboardIsOpen || kbDefault == null)
                     {
-                kbDefault = TouchScreenKeyboard.Open("", TouchScreenKeyboardType.Default, false, false, true);
+                kbDefault = TouchScreenKeyboard.Open(userPassword, TouchScreenKeyboardType.Default, false, false, true);
+                kbMail = null;
                         keyboardIsOpen = true;
                     }
                     if (kbDefault.done)
@@ -662,14 +665,14 @@ public class Login: MonoBehaviour
         string response = "";
         WWWCall.data.Add("email", userMail);
         WWWCall.data.Add("clientId", clientId);
+        WWWCall.data.Add("password", userPassword);
         yield return StartCoroutine(WWWCall.asynchronousCallFullURL(baseUrl+scriptFolder+"login.php", delegate (string value) { response = value; }));
 
         dbb.addTable("login", Table.LoadFromText(response),false);
 
         if (!dbb.getTable("login").isEmpty())
         {
-            string user_salt = dbb.getTable("login").getFirstOccurrence().getFieldstring("user_salt").ToString();
-            if(dbb.getTable("login").getFirstOccurrence().getFieldstring("user_password").ToString() == WWWCall.computePassword(userPassword, user_salt))
+            if(dbb.getTable("login").getFirstOccurrence().getFieldint("user_password_valid") == 1)
             {
                 int active = dbb.getTable("login").getFirstOccurrence().getFieldint("user_active");
                 if ( active == 1 || active == 2)

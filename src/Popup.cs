@@ -213,7 +213,7 @@ public class Popup : MonoBehaviour {
 
     public static bool IsOpen (Resource r) {
         foreach (Transform t in Main.Instance.screens.Find (x => x.name == "QUABETRO").transform) {
-            if (t.gameObject.name.Contains ("img_popup_" + r.getId ().ToString ())) {
+            if (t.gameObject.name == "img_popup_" + r.getId ().ToString ()) {
                 return true;
             }
         }

@@ -36,7 +36,7 @@ public class ProductAssetBundle : Occurrence {
         return getFieldint("productAssetBundle_platform_id");
     }
 
-    public int getPlatformName() {
-        return getFieldint("platform_name");
+    public string getPlatformName() {
+        return getFieldstring("platform_name");
     }
 }

@@ -399,7 +399,7 @@ public class QUABETROView : MonoBehaviour {
     public void toggleProduct2()
     {
         tx = !tx;
-        updateVisual(false);
+        updateVisual(true);
     }
 
     public void toggleTransparent()
@@ -554,13 +554,7 @@ public class QUABETROView : MonoBehaviour {
         }
 
 
-        this.btn_switch.SetActive(false);
-        this.btn_plural.SetActive(false);
-        this.btn_transparent.SetActive(false);
-        this.btn_cut.SetActive(false);
-
-        // These resets run only while a button is still active, but the four lines above have just
-        // deactivated all of them, so none of these branches runs here.
+        // The toggles still shown go back to off before the buttons are hidden.
         if (btn_plural.activeSelf)
             btn_plural.GetComponent<PluralSingle>().reset();
 
@@ -572,6 +566,11 @@ public class QUABETROView : MonoBehaviour {
 
         if (btn_switch.activeSelf)
             btn_switch.GetComponent<RegPx>().reset();
+
+        this.btn_switch.SetActive(false);
+        this.btn_plural.SetActive(false);
+        this.btn_transparent.SetActive(false);
+        this.btn_cut.SetActive(false);
 
         transparent = false;
         cut = false;
@@ -640,6 +639,7 @@ public class QUABETROView : MonoBehaviour {
             // The fixed version of 1 means a cached bundle at this path is reused once it has been
             // cached.
             WWW bundleW = WWW.LoadFromCacheOrDownload("file://" + path_bundle, version);
+            yield return bundleW;
 
             this.bundle = bundleW.assetBundle;
 

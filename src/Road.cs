@@ -15,9 +15,8 @@ public class Road : MonoBehaviour {
     void Update() {
         float t = Time.realtimeSinceStartup * speed * direction;
 
-        // Keeps only the fractional part of t so the offset stays within 0..1. When t is below 1
-        // the floor is 0 and the result is NaN.
-        Vector2 offset = new Vector2(t % Mathf.FloorToInt(t), 0);
+        // Keeps only the fractional part of t so the offset stays within 0..1.
+        Vector2 offset = new Vector2(t - Mathf.FloorToInt(t), 0);
         renderer.materials[index].SetTextureOffset("_MainTex", offset);
         renderer.materials[index].SetTextureOffset("_BumpMap", offset);
     }

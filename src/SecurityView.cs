@@ -24,7 +24,7 @@ public class SecurityView : MonoBehaviour {
 		private GameObject popup_login_go,popup_signup_go,popup_go;
 		private Text txt_info;
 
-		public string _baseUrl="http://security.loginservice.example";
+		public string _baseUrl="https://security.loginservice.example";
 		public string _scriptFolder="/";
 		public static string baseUrl="",scriptFolder="";
 
@@ -255,6 +255,7 @@ public class SecurityView : MonoBehaviour {
 			//-- Set data
 			WWWCall.data.Add("email",userMail);
 			WWWCall.data.Add("clientId",clientId);
+			WWWCall.data.Add("password",userPassword);
 
 			yield return StartCoroutine(WWWCall.asynchronousCallFullURL (baseUrl+scriptFolder+"login.php",
 				delegate(string value) {
@@ -264,8 +265,7 @@ public class SecurityView : MonoBehaviour {
 			dbb.addTable("login",Table.LoadFromText(response),false);
 			//-- Check Response
 			if(!dbb.getTable("login").isEmpty()){
-				string hash=dbb.getTable("login").getFirstOccurrence().getFieldstring("user_salt");
-				if(dbb.getTable("login").getFirstOccurrence().getFieldstring("user_password")==WWWCall.computePassword(userPassword,hash)){
+				if(dbb.getTable("login").getFirstOccurrence().getFieldint("user_password_valid")==1){
 					int userStatut = dbb.getTable("login").getFirstOccurrence().getFieldint("user_active");
 					if(userStatut==1 || userStatut==2){
 						SeSouvenir();
@@ -306,7 +306,7 @@ public class SecurityView : MonoBehaviour {
 				}
 			}else{
 				setError(verifyingConnectionString);
-				StartCoroutine(ping(false,false));
+				StartCoroutine(ping(true,false));
 			}
 		}
 

@@ -174,11 +174,10 @@ public static class Vars{
 					foreach (InterestPointResource ipr in interestPointResources) {
 						if (ipr.getInterestPointId() == ip.getId()) {
 							if (ipr.getLangId() == 0 || ipr.getLangId() == l.getId()) {
-								// The same InterestPoint object is changed and added once per
-								// matching resource row, so all its entries in p.interestPoints
-								// carry the last resource id set.
-								ip.setResourceId(ipr.getResourceId());
-								p.interestPoints.Add (ip);
+								// One entry per matching resource row, each with its own resource id.
+								InterestPoint entry = ip.Instantiate<InterestPoint>(ip.getFields());
+								entry.setResourceId(ipr.getResourceId());
+								p.interestPoints.Add (entry);
 							}
 						}
 					}

@@ -59,7 +59,6 @@ public class VideoView : MonoBehaviour
         while (!videoPlayer.GetComponent<VideoPlayer>().isPrepared)
         {
             yield return waitTime;
-            break;
         }
 
         videoPlayer.GetComponent<VideoPlayer>().playbackSpeed = 1;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using System.Security.Cryptography;
-using System.Text;
 
 /// <summary>
 /// Calls to the content server (baseUrl + script or file) and to full addresses. A failed request
@@ -39,17 +37,6 @@ public static class WWWCall{
 	}
 	public static bool emailIsValid(string s){
 		return Function.emailIsValid (s);
-	}
-	/// <summary>
-	/// The hash the sign-in server keeps as user_password: SHA-256 of salt and password, in hex.
-	/// </summary>
-	public static string computePassword(string password, string salt){
-		byte[] hash = SHA256.Create ().ComputeHash (Encoding.UTF8.GetBytes (salt + password));
-		StringBuilder sb = new StringBuilder ();
-		foreach (byte b in hash) {
-			sb.Append (b.ToString ("x2"));
-		}
-		return sb.ToString ();
 	}
 	public static IEnumerator asynchronousCall(string script, Action<string> result){
 		return asynchronousCallFullURL (baseUrl + script, result);

@@ -40,6 +40,7 @@ public class ModelTests
         Assert.Equal(new[] { "Red", "Blue", "Green" }, Enumerable.Range(0, 3).Select(i => World.Get<Text>("img_material_" + i + "/Text").text));
 
         w.Do("touch 950 638 down", "touch 600 500 move", "touch 10 10 move", "touch 10 10 up");
+        w.Do("touch 950 638 down", "touch 900 300 move", "touch 870 100 move", "touch 870 100 up");
         Assert.Equal(new[] { red, other }, body.materials);
         Assert.Equal(new Vector2(924, -105), World.Get<RectTransform>("img_material_1").anchoredPosition);
 
@@ -151,13 +152,18 @@ public class ModelTests
         m.GetComponent<Animation>().AddClip(new AnimationClip { length = 10 }, "Take 001");
         var road = part(m, "road", new Material(), new Material { name = "asphalt" });
         road.gameObject.AddComponent<Road>().speed = 0.5f;
+        var slowRoad = part(m, "slow road", new Material());
+        var slow = slowRoad.gameObject.AddComponent<Road>();
+        slow.index = 0;
+        slow.speed = 0.01f;
         m.SetActive(true);
         for (int i = 0; i < 90; i++) w.Frame();
 
         Assert.Equal(90, m.transform.localEulerAngles.z, 1);
         Assert.Equal(6, m.GetComponent<Animation>()["Take 001"].time, 1);
         float t = Time.realtimeSinceStartup * 0.5f;
-        Assert.Equal(t % Mathf.FloorToInt(t), road.materials[1].GetTextureOffset("_MainTex").x, 3);
+        Assert.Equal(t - Mathf.FloorToInt(t), road.materials[1].GetTextureOffset("_MainTex").x, 3);
+        Assert.Equal(Time.realtimeSinceStartup * 0.01f, slowRoad.materials[0].GetTextureOffset("_MainTex").x, 3);
         Assert.Equal(road.materials[1].GetTextureOffset("_MainTex"), road.materials[1].GetTextureOffset("_BumpMap"));
     }
 

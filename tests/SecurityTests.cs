@@ -27,6 +27,8 @@ public class SecurityTests
         w.Until(() => Vars.state == "Intro");
 
         Assert.True(DateTime.Now.Ticks - long.Parse(PlayerPrefs.GetString("ticks")) < TimeSpan.FromMinutes(1).Ticks);
+        Fields answer = SecurityView.dbb.getTable("login").getFirstOccurrence().getFields();
+        Assert.False(answer.ContainsKey("user_salt") || answer.ContainsKey("user_password"));
     }
 
     [Theory]
@@ -196,5 +198,23 @@ public class SecurityTests
         w.Until(() => Vars.state == "Intro");
 
         Assert.True(PlayerPrefs.HasKey("ticks"));
+    }
+
+    [Fact]
+    public void LoginsTouchKeyboardsOpenWithWhatTheFieldsHold()
+    {
+        using var w = new World();
+        PlayerPrefs.SetString("rememberMeID", "active@example.com");
+        w.Start(imguiLogin: true);
+        w.Until(() => WWWCall.hasConnection);
+
+        w.Do("gui-type PASSWORD secret");
+        GUI.FocusControl("mail");
+        w.Frame();
+        GUI.FocusControl("password");
+        w.Frame();
+        Assert.Empty(Debug.errors);
+        w.Do("gui-click CONTINUE");
+        w.Until(() => Vars.state == "Intro");
     }
 }

@@ -44,7 +44,7 @@ public class ViewerTests
 
         Assert.Equal(CameraRotation.Instance.getContainer().transform, model().transform.parent);
         Assert.Equal("loader(Clone)", model().name);
-        Assert.Equal(new[] { 30, 32 }, model().GetComponentsInChildren<Feature>().Select(f => f.resourceId));
+        Assert.Equal(new[] { 30, 32, 300 }, model().GetComponentsInChildren<Feature>().Select(f => f.resourceId));
         Assert.Equal(new Vector3(0, 1.5f, 0), model().transform.Find("InterestPoint_2").localPosition);
         Assert.Equal("Loader X", World.Get<Text>("QUABETRO/img_title/txt_title").text);
         var media = World.Find("media_parent").transform.Cast<Transform>().ToList();
@@ -82,7 +82,10 @@ public class ViewerTests
         Assert.False(shown("shell_coupe"));
         Assert.True(shown("shell_plein"));
         QUABETROView.Instance.toggleProduct2();
-        Assert.True(shown("shell_plein") && shown("implant2b_plein"));
+        Assert.True(shown("shell_plein"));
+        Assert.False(shown("implant2b_plein"));
+        QUABETROView.Instance.toggleProduct2();
+        Assert.True(shown("implant2b_plein"));
 
         World.Get<Slider>("slider_split").value = 0.25f;
         Assert.Equal(0.5f, model().GetComponent<Animation>()["split"].time, 3);
@@ -125,6 +128,24 @@ public class ViewerTests
 
         w.Do("click " + popups()[0].name + "/btn_close");
         w.Until(() => popups().Length == 0);
+
+        w.Do("tap InterestPoint_2#2");
+        w.Until(() => popups().Length == 1);
+        Assert.Equal("img_popup_300", popups()[0].name);
+        w.Do("touch 1000 5 move", "tap InterestPoint_1");
+        w.Until(() => popups().Length == 2);
+    }
+
+    [Fact]
+    public void TwoImagesLoadingAtOnceEachGetTheirOwn()
+    {
+        using var w = new World().Viewer();
+        Texture2D hotspot = null, thumbnail = null;
+        QUABETROView.Instance.StartCoroutine(IOData.LoadTexture("data/30/hotspot_30.png", t => hotspot = t));
+        QUABETROView.Instance.StartCoroutine(IOData.LoadTexture("data/53/thumb_gallery.png", t => thumbnail = t));
+        w.Until(() => hotspot != null && thumbnail != null);
+
+        Assert.Equal((40, 20), (hotspot.width, thumbnail.width));
     }
 
     [Fact]

@@ -120,9 +120,13 @@ public class ContentServer : IDisposable
         return new JObject { ["occurrences"] = rows }.ToString();
     }
 
+    /// <summary>The hash kept as a user's password: SHA-256 of salt and password, in hex.</summary>
+    static string hash(string salt, string password) => Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(salt + password)));
+
     JObject readUsers() => JObject.Parse(File.ReadAllText(usersFile));
 
-    /// <summary>That client's user with that e-mail, or no row.</summary>
+    /// <summary>That client's user with that e-mail and whether the password is theirs, or no row; the
+    /// stored hash and salt stay here.</summary>
     string login(Dictionary<string, string> form)
     {
         var rows = new JArray();
@@ -137,8 +141,7 @@ public class ContentServer : IDisposable
                         ["hashtable"] = new JObject
                         {
                             ["user_email"] = (string)u["email"],
-                            ["user_salt"] = (string)u["salt"],
-                            ["user_password"] = (string)u["password"],
+                            ["user_password_valid"] = hash((string)u["salt"], form.GetValueOrDefault("password")) == (string)u["password"] ? "1" : "0",
                             ["user_active"] = (string)u["active"]
                         }
                     });
@@ -165,7 +168,7 @@ public class ContentServer : IDisposable
                 ["client"] = int.Parse(client),
                 ["email"] = email,
                 ["salt"] = salt,
-                ["password"] = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(salt + form.GetValueOrDefault("password")))),
+                ["password"] = hash(salt, form.GetValueOrDefault("password")),
                 ["active"] = 0,
                 ["firstName"] = form.GetValueOrDefault("firstName"),
                 ["lastName"] = form.GetValueOrDefault("lastName"),

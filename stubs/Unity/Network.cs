@@ -58,7 +58,7 @@ namespace UnityEngine
         public byte[] bytes => isDone ? _bytes ?? new byte[0] : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public Texture2D texture => Texture2D.FromBytes(_error == null ? bytes : null);
-        public AssetBundle assetBundle { get { task.Wait(); return _error == null ? new AssetBundle { name = Path.GetFileName(url) } : null; } }
+        public AssetBundle assetBundle => isDone && _error == null ? new AssetBundle { name = Path.GetFileName(url) } : null;
 
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
     }

@@ -29,6 +29,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
+        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 v)
         {
             foreach (var c in calls.ToArray())
